@@ -1,0 +1,242 @@
+using System;
+using System.ComponentModel;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.IO;
+using DVDVideoSoft.Controls;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.DialogForms;
+using DVDVideoSoft.AppFxApi;
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.AVConverter;
+using DVDVideoSoft.PresetEditor;
+using Localization;
+
+
+namespace FreeVideoToApp
+{
+	public sealed partial class Main : DvsMain
+	{
+		private void RefreshButtonStates(object e, EventArgs o)
+		{
+			if (Log.IsTraceEnabled)
+				Log.Trace("closing (license not valid)");
+			appExtender.DoAction(Defs.ACT.CheckButtonsState.ToString(), null, null, null);
+		}
+
+		private void OnFilesDragDrop(object e, DragEventArgs o)
+		{
+			string[] files = (string[])o.Data.GetData(DataFormats.FileDrop);
+			if (files == null)
+				return;
+			foreach (string file in files)
+			{
+				if (openFileDialog.Filter.Contains(Path.GetExtension(file).ToLower()))
+					AddFileToList(file);
+			}
+
+			if (fileListView.Items.Count > 0)
+				fileListView.EnsureVisible(fileListView.Items.Count - 1);
+
+			FileListState.Refresh();
+			updatePlaylistView();
+		}
+
+		private void OnFilesDragEnter(object e, DragEventArgs o)
+		{
+			o.Effect = DragDropEffects.Copy;
+		}
+
+		//----------------------------------------------------------
+		//				Button Event Handlers
+
+		private void ClearFileList(object e, EventArgs o)
+		{
+			foreach (ListViewItem item in fileListView.SelectedItems)
+			{
+				int selIndex = fileListView.Items.IndexOf(item);
+				// Selected items move up one place each; once an item already at the top is
+				// reached, the loop stops and the items after it stay where they are.
+				if (selIndex <= 0) break;
+				fileListView.Items.Remove(item);
+				fileListView.Items.Insert(selIndex - 1, item);
+				item.Selected = true;
+			}
+			updatePlaylistView();
+		}
+
+		private void MoveSelectedFiles(object e, EventArgs o)
+		{
+			fileListView.BeginUpdate();
+			int selCount = fileListView.SelectedIndices.Count;
+			// If the last selected item is already the final row, nothing moves, so the block
+			// keeps its order; EndUpdate must still balance BeginUpdate before returning.
+			if (selCount != 0 && fileListView.SelectedIndices[selCount - 1] > fileListView.Items.Count - 2)
+			{
+				fileListView.EndUpdate();
+				return;
+			}
+
+			// Walk from the bottom selection upward so each swap with the row below never lands on
+			// a row that is still to be moved.
+			for (int topSelectedIndex = selCount - 1; topSelectedIndex >= 0; topSelectedIndex--)
+			{
+				int topElListIndex = fileListView.SelectedIndices[topSelectedIndex];
+				// The items are cloned because a ListViewItem owned by the list cannot be assigned
+				// to a second slot of the same collection.
+				ListViewItem item = fileListView.Items[topElListIndex].Clone() as ListViewItem;
+				fileListView.Items[topElListIndex] = fileListView.Items[topElListIndex + 1].Clone() as ListViewItem;
+				fileListView.Items[topElListIndex + 1] = item;
+				// This EndUpdate pairs with the single BeginUpdate above; later iterations run
+				// with redrawing already on.
+				fileListView.EndUpdate();
+				// The clones carry no selection of their own, so selection and focus are set again
+				// on the moved item.
+				fileListView.Items[topElListIndex].Selected = false;
+				fileListView.Items[topElListIndex + 1].Focused = true;
+				fileListView.Items[topElListIndex + 1].Selected = true;
+				fileListView.Items[topElListIndex + 1].EnsureVisible();
+			}
+			fileListView.Focus();
+		}
+
+		private void EditPresets(object e, EventArgs o)
+		{
+			// 1. Create Application Dependent Dialog Form
+			IPresetEditor presetEditor = CreatePresetEditor();
+			if (presetEditor == null)
+				return;
+
+			// 2. initialize variables
+			int topElIndex = categoryCombo.SelectedIndex;
+			int presetIndex = presetCombo.SelectedIndex;
+
+			// 3. Make required adjustment
+			formatProps.Set(presetEditor.FormatsKey, GetConverterConfig().SupportedVideoFormats);
+			formatProps.Set(presetEditor.CodecsKey, GetConverterConfig().SupportedVideoCodecs);
+
+			// The extender is stored only once and never for the dummy extender.
+			if (!(appExtender is DummyExtender) && !formatProps.ContainsKey(presetEditor.ExtenderKey))
+				formatProps.Set(presetEditor.ExtenderKey, appExtender);
+
+			formatProps.Set(presetEditor.ExtensionsKey, GetConverterConfig().VideoExtensions);
+			presetEditor.PresetCollection = presetCollection;
+
+			// With no preset selected, the editor starts from a new default preset.
+			Preset testPreset = presetCombo.SelectedItem == null ? new Preset() : (presetCombo.SelectedItem as CustomListItem<CustomListItemRow>).Object as Preset;
+
+			Preset editedPreset;
+			if (presetEditor.ShowModal(this, formatProps, testPreset, out editedPreset))
+			{
+				presetCollection = presetEditor.PresetCollection;
+				presetCollection.Save();
+				LoadPresets(categoryCombo.SelectedIndex);
+
+				// 4. Initialize Combo Box with values
+				categoryCombo.Items.Clear();
+				foreach (string key in presetCollection.Categories)
+				{
+					categoryCombo.Items.Add(key);
+				}
+
+				// The category count may have shrunk in the editor, so an index past the end falls
+				// back to the first category.
+				if (topElIndex >= categoryCombo.Items.Count)
+					topElIndex = 0;
+
+				LoadCategories();
+				categoryCombo.SelectedIndex = topElIndex;
+
+				// Index 0 is handled by the fallback; e.g. preset 3 with only 2 presets left
+				// selects 0, and an empty list gets -1.
+				if (presetIndex < presetCombo.Items.Count && presetIndex > 0)
+					presetCombo.SelectedIndex = presetIndex;
+				else
+					presetCombo.SelectedIndex = presetCombo.Items.Count > 0 ? 0 : -1;
+
+				presetCombo.Refresh();
+				categoryCombo.Refresh();
+			}
+
+			// This runs even when the editor was not confirmed, whenever it handed back a preset.
+			if (editedPreset != null)
+				SelectPreset(editedPreset);
+		}
+
+		//-----------------
+		//	Timer Routines
+
+		private void OnProgressTimerTick(Object e, EventArgs o)
+		{
+			// Elapsed milliseconds add up per tick; e.g. an interval of 500 and a limit of 3000
+			// update the status from the seventh tick on, and on every tick after that.
+			progressCount += ((Timer)e).Interval;
+			if (progressCount > progressLimit)
+			{
+				ModifyStatusText();
+			}
+		}
+
+		private void SaveSettings(object e, EventArgs o)
+		{
+			if (Log.IsDebugEnabled)
+				Log.Debug(ResourceLoader.DecryptString(4152));
+
+			string iTunesPlaylistEnabled = propman[iTunesPlaylistEnabled_PN];
+			// The cached flag is used only when the property is set and matches neither excluded
+			// value; otherwise the option is false.
+			if (!String.IsNullOrEmpty(iTunesPlaylistEnabled)
+				&& iTunesPlaylistEnabled != ResourceLoader.DecryptString(4200)
+				&& iTunesPlaylistEnabled != ResourceLoader.DecryptString(4214))
+				optionProps.Set(OptionsForm.ITunesInstalled_PN, ReadCachedFlag());
+			else
+				optionProps.Set(OptionsForm.ITunesInstalled_PN, false);
+
+			optionProps.Set(Defs.PN.AvailableThemes.ToString(), availableThemes);
+			optionProps.Set(Defs.PN.CurrentTheme.ToString(), themeLoader != null ? themeLoader.Name : "");
+			optionProps.Set(Defs.PN.CurrentCulture.ToString(), locMgr.CurrentCulture);
+			optionProps.Set(Defs.PN.VersionStr.ToString(), versionStr);
+
+			GetOptionsForm();
+
+			if (Log.IsTraceEnabled)
+				Log.Trace(ResourceLoader.DecryptString(4220));
+			appExtender.DoAction(Defs.ACT.BeforeConfigurationChanged.ToString(), this, propsProvider, null);
+
+			// Options are written to the registry only on OK, yet ConfigurationChanged below fires
+			// either way.
+			if (GetOptionsForm().ShowModal(optionProps) == DialogResult.OK)
+			{
+				((IPropsSaveToHelper)optionProps).SaveTo(new RegistryPropsWriter(appRegKey));
+			}
+
+			if (Log.IsTraceEnabled)
+				Log.Trace("configuration changed");
+			appExtender.DoAction(Defs.ACT.ConfigurationChanged.ToString(), this, propsProvider, null);
+
+			if (Log.IsDebugEnabled)
+				Log.Debug(ResourceLoader.DecryptString(4420));
+		}
+
+		private void SetOutputExtension(object e, EventArgs o)
+		{
+			GetNamingFormatButton().Extension = GetPresetExtension();
+			LabelMaskHelper.ShowLabelMaskDlg(GetNamingFormatButton(), this);
+		}
+
+		private void ShowConversionDialog(object e, EventArgs o)
+		{
+			IList<ConversionItem> items = CreateConversionItems(true);
+			if (GetConversionDialog().ShowModal(this, items))
+				ApplyItemsToSelection(items);
+		}
+
+		private void OnFormShownEmpty(object e, EventArgs o)
+		{
+		}
+
+		private void OnClosingEmpty(object e, CancelEventArgs o)
+		{
+		}
+	}
+}
