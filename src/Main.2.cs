@@ -205,6 +205,8 @@ namespace FreeVideoToApp
 
             item = fileListView.Items.Add(fileName);
 
+            item.Name = fileName;
+
             item.SubItems.Add(d);
 
             // The extension is set before GetAudioTracks, and the converter is closed right after,

@@ -11,17 +11,17 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Threading;
 
-using AlnoZa.Utils;
-using AlnoZa.AppFx;
-using AlnoZa.PresetEditor;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.PresetEditor;
 
-using AlnoZa.VideoUtils;
-using AlnoZa.Resources;
+using DVDVideoSoft.VideoUtils;
+using DVDVideoSoft.Resources;
 
 
 namespace FreeVideoToApp
 {
-	public sealed partial class Main: BrareniaMain
+	public sealed partial class Main: DvsMain
 	{
 		#region Construction
 
@@ -186,7 +186,7 @@ namespace FreeVideoToApp
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void RefreshConverterView(object view)
 		{
-			((ConverterView)view).UpdateBackgroundImage();
+			((LayoutAdjuster)view).UpdateBackgroundImage();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -581,7 +581,7 @@ namespace FreeVideoToApp
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetViewLocked(object view, bool value)
 		{
-			((ConverterView)view).ArrangeControls(value);
+			((LayoutAdjuster)view).ArrangeControls(value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -599,7 +599,7 @@ namespace FreeVideoToApp
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetViewBusy(object view, bool value)
 		{
-			((ConverterView)view).RepositionEditor(value);
+			((LayoutAdjuster)view).RepositionEditor(value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

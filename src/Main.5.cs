@@ -208,17 +208,17 @@ namespace FreeVideoToApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetListItemAt(Object items, Int32 index, Object item) => ((ListView.ListViewItemCollection) items)[index] = (ListViewItem) item;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Object GetFormatList(Object editor) => ((IPresetEditor) editor).FormatList_PN;
+        internal static Object GetFormatList(Object editor) => ((IPresetEditor) editor).FormatsKey;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Object GetCodecList(Object editor) => ((IPresetEditor) editor).CodecList_PN;
+        internal static Object GetCodecList(Object editor) => ((IPresetEditor) editor).CodecsKey;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Object GetAppExtender(Object editor) => ((IPresetEditor) editor).AppExtender_PN;
+        internal static Object GetAppExtender(Object editor) => ((IPresetEditor) editor).ExtenderKey;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Object GetVideoExtensionList(Object editor) => ((IPresetEditor) editor).VideoExtensioList_PN;
+        internal static Object GetVideoExtensionList(Object editor) => ((IPresetEditor) editor).ExtensionsKey;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void InitPresetEditor(Object editor, Object presets) => ((IPresetEditor) editor).Init((PresetCollection) presets);
+        internal static void InitPresetEditor(Object editor, Object presets) => ((IPresetEditor) editor).PresetCollection = (PresetCollection) presets;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Object FetchPresetCollection(Object editor) => ((IPresetEditor) editor).GetPresetCollection();
+        internal static Object FetchPresetCollection(Object editor) => ((IPresetEditor) editor).PresetCollection;
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Int32 GetTimerInterval(Object timer) => ((Timer) timer).Interval;
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -204,10 +204,10 @@ namespace FreeVideoToApp
                 return;
             }
 
-            int trackId = 0;
+            int trackId = (int)(sender as ToolStripMenuItem).Tag;
             ConversionInfo currentInfo = (ConversionInfo)item.Info;
-            // Always writes track id 0 into the first slot; SelectedAudioTrackIds must already
-            // have at least one element.
+            // Writes the clicked track's id into the first slot; SelectedAudioTrackIds must
+            // already have at least one element.
             currentInfo.SelectedAudioTrackIds[0] = trackId;
 
             (sender as ToolStripMenuItem).Checked = true;

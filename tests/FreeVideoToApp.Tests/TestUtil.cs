@@ -1,0 +1,108 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+[assembly: CollectionBehavior ( DisableTestParallelization = true )]
+
+namespace FreeVideoToApp.Tests
+{
+	/// <summary>Starts Main as the entry point does, reaches its parts, and makes clips with ffmpeg.</summary>
+	internal static class TestUtil
+	{
+		public static readonly string ProfileDir = Path.Combine ( Environment.GetFolderPath ( Environment.SpecialFolder.Personal ), "FreeVideoToApp" );
+
+		/// <summary>A new Main on a clean start: no saved settings and no user presets.</summary>
+		public static Main NewMain ()
+		{
+			Registry.CurrentUser.DeleteSubKeyTree ( "Software\\FreeVideoToApp", false );
+			File.Delete ( Path.Combine ( ProfileDir, "presets.xml" ) );
+			return StartMain ();
+		}
+
+		/// <summary>A new Main that keeps what earlier windows saved.</summary>
+		public static Main StartMain ()
+		{
+			SynchronizationContext.SetSynchronizationContext ( new WindowsFormsSynchronizationContext () );
+			Main main = new Main ();
+			main.Show ();
+			Application.DoEvents ();
+			return main;
+		}
+
+		public static T Get<T> ( object target, string name )
+		{
+			for ( Type type = target.GetType (); type != null; type = type.BaseType )
+			{
+				FieldInfo field = type.GetField ( name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
+				if ( field != null )
+				{
+					return (T)field.GetValue ( target );
+				}
+				PropertyInfo property = type.GetProperty ( name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
+				if ( property != null )
+				{
+					return (T)property.GetValue ( target );
+				}
+			}
+			throw new MissingMemberException ( name );
+		}
+
+		public static object Call ( object target, string name, params object[] args )
+		{
+			MethodInfo method = target.GetType ().GetMethod ( name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public );
+			try
+			{
+				return method.Invoke ( target, args );
+			}
+			catch ( TargetInvocationException ex )
+			{
+				throw ex.InnerException;
+			}
+		}
+
+		/// <summary>Runs the message loop until done says so, at most timeoutSeconds.</summary>
+		public static void PumpUntil ( Func<bool> done, int timeoutSeconds = 60 )
+		{
+			Stopwatch watch = Stopwatch.StartNew ();
+			while ( !done () )
+			{
+				Assert.True ( watch.Elapsed.TotalSeconds < timeoutSeconds, "timed out" );
+				Application.DoEvents ();
+				Thread.Sleep ( 20 );
+			}
+		}
+
+		/// <summary>Makes a clip with ffmpeg's lavfi sources in a new folder; returns its path.</summary>
+		public static string MakeClip ( string name, string ffmpegArgs )
+		{
+			string dir = Path.Combine ( Path.GetTempPath (), "fvta-" + Guid.NewGuid ().ToString ( "N" ) );
+			Directory.CreateDirectory ( dir );
+			string path = Path.Combine ( dir, name );
+			RunTool ( "ffmpeg", "-v error -y " + ffmpegArgs + " \"" + path + "\"" );
+			return path;
+		}
+
+		/// <summary>A 2 s 320x240 clip with one sine audio track.</summary>
+		public static string MakeVideo ( string name )
+		{
+			return MakeClip ( name, "-f lavfi -i testsrc=duration=2:size=320x240:rate=25 -f lavfi -i sine=duration=2 -c:v libx264 -pix_fmt yuv420p -c:a aac -shortest" );
+		}
+
+		public static string RunTool ( string program, string arguments )
+		{
+			ProcessStartInfo start = new ProcessStartInfo ( program, arguments ) { UseShellExecute = false, RedirectStandardOutput = true };
+			using ( Process process = Process.Start ( start ) )
+			{
+				string output = process.StandardOutput.ReadToEnd ();
+				process.WaitForExit ();
+				Assert.Equal ( 0, process.ExitCode );
+				return output.Trim ();
+			}
+		}
+	}
+}
