@@ -62,7 +62,8 @@ namespace DVDVideoSoft.AVConverter
 			}
 			foreach ( Dictionary<string, string> stream in streams )
 			{
-				if ( stream["codec_type"] == "video" && !stream.ContainsKey ( "DISPOSITION:attached_pic" ) )
+				string attachedPicture;
+				if ( stream["codec_type"] == "video" && !( stream.TryGetValue ( "DISPOSITION:attached_pic", out attachedPicture ) && attachedPicture == "1" ) )
 				{
 					FirstVideoTrackIndex = int.Parse ( stream["index"] );
 					string[] rate = stream["avg_frame_rate"].Split ( '/' );

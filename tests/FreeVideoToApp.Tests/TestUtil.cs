@@ -93,6 +93,28 @@ namespace FreeVideoToApp.Tests
 			return MakeClip ( name, "-f lavfi -i testsrc=duration=2:size=320x240:rate=25 -f lavfi -i sine=duration=2 -c:v libx264 -pix_fmt yuv420p -c:a aac -shortest" );
 		}
 
+		/// <summary>Adds the files to Main's list as the Add files dialog does.</summary>
+		public static ListView AddFiles ( Main main, params string[] files )
+		{
+			foreach ( string file in files )
+			{
+				main.AddFileToList ( file );
+			}
+			return Get<ListView> ( main, "fileListView" );
+		}
+
+		/// <summary>Selects the rows as a click on the list does: the list takes the focus.</summary>
+		public static void Select ( ListView list, params int[] rows )
+		{
+			list.Focus ();
+			Application.DoEvents ();
+			list.SelectedItems.Clear ();
+			foreach ( int row in rows )
+			{
+				list.Items[row].Selected = true;
+			}
+		}
+
 		public static string RunTool ( string program, string arguments )
 		{
 			ProcessStartInfo start = new ProcessStartInfo ( program, arguments ) { UseShellExecute = false, RedirectStandardOutput = true };
