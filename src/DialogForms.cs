@@ -118,11 +118,17 @@ namespace DVDVideoSoft.DialogForms
 			AddProcessString ( CommonData.ConversionCompleteSuccessful, CommonIcons.Success, GetColor ( ProgressColorKind.Success ) );
 		}
 
+		/// <summary>Adds the text, a list line a text line; the first one carries the icon.</summary>
 		public void AddProcessString ( string text, CommonIcons icon, Color color )
 		{
-			ListViewItem item = lines.Items.Add ( ( icon == CommonIcons.Error ? "[x] " : icon == CommonIcons.Success ? "[v] " : "" ) + text );
-			item.ForeColor = color;
-			item.EnsureVisible ();
+			string prefix = icon == CommonIcons.Error ? "[x] " : icon == CommonIcons.Success ? "[v] " : "";
+			foreach ( string line in text.TrimEnd ().Split ( new[] { Environment.NewLine }, StringSplitOptions.None ) )
+			{
+				ListViewItem item = lines.Items.Add ( prefix + line );
+				item.ForeColor = color;
+				item.EnsureVisible ();
+				prefix = "";
+			}
 		}
 
 		public void RemoveLastProcessString ()

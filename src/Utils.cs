@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using Microsoft.Win32;
+using NLog;
 
 namespace DVDVideoSoft.Utils
 {
@@ -108,6 +110,8 @@ namespace DVDVideoSoft.Utils
 
 	public static class FileUtils
 	{
+		private static readonly Logger Log = LogManager.GetCurrentClassLogger ();
+
 		public static string MakeSafeName ( string name )
 		{
 			foreach ( char c in Path.GetInvalidFileNameChars () )
@@ -137,9 +141,20 @@ namespace DVDVideoSoft.Utils
 			return result;
 		}
 
+		/// <summary>Opens the folder in the desktop's file manager; where there is none, the failure is logged.</summary>
 		public static void OpenDirectory ( string path )
 		{
-			Process.Start ( Environment.OSVersion.Platform == PlatformID.Unix ? "xdg-open" : "explorer.exe", "\"" + path + "\"" );
+			try
+			{
+				Process.Start ( Environment.OSVersion.Platform == PlatformID.Unix ? "xdg-open" : "explorer.exe", "\"" + path.Replace ( '\\', Path.DirectorySeparatorChar ) + "\"" );
+			}
+			catch ( Win32Exception ex )
+			{
+				if ( Log.IsErrorEnabled )
+				{
+					Log.Error ( "OpenDirectory: " + ex.ToString () );
+				}
+			}
 		}
 
 		/// <summary>Creates the folder; false when it can't be created. The alternate is where the caller falls back to.</summary>

@@ -138,7 +138,8 @@ namespace DVDVideoSoft.AVConverter
 
 		/// <summary>
 		/// Converts one item to the preset with ffmpeg. Progress is reported in percent; Cancel ends
-		/// ffmpeg, and a failure throws with ffmpeg's last words. Returns the bytes written.
+		/// ffmpeg; a failure or a cancel deletes the partial output and throws with ffmpeg's last words.
+		/// Returns the bytes written.
 		/// </summary>
 		public long Convert ( ConversionItem item, Preset preset, Action<int> progress )
 		{
@@ -219,6 +220,7 @@ namespace DVDVideoSoft.AVConverter
 			}
 			if ( exitCode != 0 )
 			{
+				File.Delete ( outFile );
 				string[] lines = errors.ToString ().Trim ().Split ( '\n' );
 				throw new IOException ( "ffmpeg failed: " + lines[lines.Length - 1].Trim () );
 			}

@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using DVDVideoSoft.DialogForms;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -91,6 +93,30 @@ namespace FreeVideoToApp.Tests
 		public static string MakeVideo ( string name )
 		{
 			return MakeClip ( name, "-f lavfi -i testsrc=duration=2:size=320x240:rate=25 -f lavfi -i sine=duration=2 -c:v libx264 -pix_fmt yuv420p -c:a aac -shortest" );
+		}
+
+		/// <summary>A new empty folder for outputs, typed into the output folder box.</summary>
+		public static string SetOutputFolder ( Main main )
+		{
+			string dir = Path.Combine ( Path.GetTempPath (), "fvta-out-" + Guid.NewGuid ().ToString ( "N" ) );
+			Get<TextBox> ( main, "outputFolderBox" ).Text = dir;
+			return dir;
+		}
+
+		/// <summary>Clicks Convert and runs the message loop until the conversion has completed.</summary>
+		public static FormProgress Convert ( Main main )
+		{
+			Call ( main, "OnStartConversion", main, EventArgs.Empty );
+			BackgroundWorker worker = Get<BackgroundWorker> ( main, "conversionWorker" );
+			PumpUntil ( () => !worker.IsBusy, 120 );
+			Application.DoEvents ();
+			return main.ProgressForm;
+		}
+
+		/// <summary>"codec,width,height" of a file's first video stream, or the codec of its first audio one.</summary>
+		public static string Probe ( string file, string stream )
+		{
+			return RunTool ( "ffprobe", "-v error -select_streams " + stream + ":0 -show_entries stream=codec_name,width,height -of csv=p=0 \"" + file + "\"" );
 		}
 
 		/// <summary>Adds the files to Main's list as the Add files dialog does.</summary>
