@@ -234,7 +234,7 @@ namespace DVDVideoSoft.DialogForms
 			themeBox.SelectedItem = props.GetString ( Defs.PN.CurrentTheme.ToString () );
 			cultureBox.SelectedItem = props.GetString ( Defs.PN.CurrentCulture.ToString () );
 			versionLabel.Text = "Version " + props.GetString ( Defs.PN.VersionStr.ToString () );
-			DialogResult result = ShowDialog ( Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null );
+			DialogResult result = ShowDialog ();
 			if ( result == DialogResult.OK )
 			{
 				props.Set ( ConvertShutdown_PN, shutdownBox.Checked ? 1 : 0 );

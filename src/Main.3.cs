@@ -237,6 +237,7 @@ namespace FreeVideoToApp
 
 		private void OnClosingEmpty(object e, CancelEventArgs o)
 		{
+			propsProvider.Set(LastPresetIndex_PN, presetCombo.SelectedIndex);
 		}
 	}
 }

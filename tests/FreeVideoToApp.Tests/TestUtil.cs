@@ -3,6 +3,7 @@ using System.ComponentModel;
 using DVDVideoSoft.DialogForms;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -77,6 +78,27 @@ namespace FreeVideoToApp.Tests
 				Application.DoEvents ();
 				Thread.Sleep ( 20 );
 			}
+		}
+
+		/// <summary>Acts on the first shown form that fits, once the modal dialog about to open runs its loop.</summary>
+		public static void WhenShown ( Func<Form, bool> fits, Action<Form> act )
+		{
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+			timer.Tick += delegate
+			{
+				Form form = Application.OpenForms.Cast<Form> ().FirstOrDefault ( f => f.Visible && fits ( f ) );
+				if ( form != null )
+				{
+					timer.Dispose ();
+					act ( form );
+				}
+			};
+			timer.Start ();
+		}
+
+		public static T Find<T> ( Control parent, string name ) where T : Control
+		{
+			return (T)parent.Controls.Find ( name, true ).Single ();
 		}
 
 		/// <summary>Makes a clip with ffmpeg's lavfi sources in a new folder; returns its path.</summary>

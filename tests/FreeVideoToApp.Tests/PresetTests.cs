@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DVDVideoSoft.Controls;
+using DVDVideoSoft.PresetEditor;
+using DVDVideoSoft.Utils;
+using Xunit;
+
+namespace FreeVideoToApp.Tests
+{
+	public class PresetTests
+	{
+		private static string[] PresetNames ( Main main )
+		{
+			return TestUtil.Get<PresetComboBox> ( main, "presetCombo" ).Items.Cast<CustomListItem<CustomListItemRow>> ().Select ( item => ( (Preset)item.Object ).Name ).ToArray ();
+		}
+
+		[Fact]
+		public void ACategorySwitchListsItsPresetsAndTheChoiceComesBackAfterARestart ()
+		{
+			Main main = TestUtil.NewMain ();
+			ComboBox categories = TestUtil.Get<ComboBox> ( main, "categoryCombo" );
+			categories.SelectedIndex = 1;
+			Assert.Equal ( new[] { "MP3 audio" }, PresetNames ( main ) );
+			categories.SelectedIndex = 0;
+			TestUtil.Get<ComboBox> ( main, "presetCombo" ).SelectedIndex = 1;
+			main.Close ();
+			main.Dispose ();
+
+			using ( main = TestUtil.StartMain () )
+			{
+				Assert.Equal ( 0, TestUtil.Get<ComboBox> ( main, "categoryCombo" ).SelectedIndex );
+				Assert.Equal ( 1, TestUtil.Get<ComboBox> ( main, "presetCombo" ).SelectedIndex );
+			}
+		}
+
+		[Fact]
+		public void AnAddedPresetIsSavedAndSelectedOnOk ()
+		{
+			using ( Main main = TestUtil.NewMain () )
+			{
+				TestUtil.WhenShown ( form => form is PresetEditorForm, editor =>
+				{
+					TestUtil.Find<Button> ( editor, "addButton" ).PerformClick ();
+					TestUtil.Find<TextBox> ( editor, "nameBox" ).Text = "Small";
+					TestUtil.Find<ComboBox> ( editor, "categoryBox" ).Text = "Phone";
+					TestUtil.Find<NumericUpDown> ( editor, "widthBox" ).Value = 320;
+					TestUtil.Find<NumericUpDown> ( editor, "heightBox" ).Value = 240;
+					TestUtil.Find<Button> ( editor, "okButton" ).PerformClick ();
+				} );
+				TestUtil.Call ( main, "EditPresets", main, EventArgs.Empty );
+
+				Assert.Contains ( "Phone", TestUtil.Get<ComboBox> ( main, "categoryCombo" ).Items.Cast<string> () );
+				Preset selected = (Preset)TestUtil.Call ( main, "GetSelectedPreset" );
+				Assert.Equal ( "Small", selected.Name );
+				Assert.Equal ( "Phone", selected.Category );
+				string userFile = Path.Combine ( TestUtil.ProfileDir, "presets.xml" );
+				Preset saved = PresetCollection.Load ( userFile, null ).Presets.Single ( p => p.Name == "Small" );
+				Assert.Equal ( new object[] { "Phone", ".mp4", "libx264", 320, 240 }, new object[] { saved.Category, saved.Extension, saved.Codec, saved.VideoWidth, saved.VideoHeight } );
+			}
+		}
+
+		[Fact]
+		public void CancelLeavesTheCollectionAlone ()
+		{
+			using ( Main main = TestUtil.NewMain () )
+			{
+				TestUtil.WhenShown ( form => form is PresetEditorForm, editor =>
+				{
+					TestUtil.Find<Button> ( editor, "addButton" ).PerformClick ();
+					TestUtil.Find<Button> ( editor, "deleteButton" ).PerformClick ();
+					TestUtil.Find<Button> ( editor, "deleteButton" ).PerformClick ();
+					TestUtil.Find<Button> ( editor, "cancelButton" ).PerformClick ();
+				} );
+				TestUtil.Call ( main, "EditPresets", main, EventArgs.Empty );
+
+				Assert.Equal ( 3, TestUtil.Get<PresetCollection> ( main, "presetCollection" ).Presets.Count );
+				Assert.Equal ( new[] { "MP4 H.264 640x360", "MP4 H.264 1280x720" }, PresetNames ( main ) );
+				Assert.False ( File.Exists ( Path.Combine ( TestUtil.ProfileDir, "presets.xml" ) ) );
+			}
+		}
+	}
+}
