@@ -202,7 +202,7 @@ namespace DVDVideoSoft.DialogForms
 			ClientSize = new Size ( 360, 190 );
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MinimizeBox = MaximizeBox = ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
+			StartPosition = FormStartPosition.CenterScreen;
 			shutdownBox.Text = "Shut down the computer after conversion";
 			shutdownBox.Name = "shutdownBox";
 			shutdownBox.SetBounds ( 10, 10, 340, 22 );
