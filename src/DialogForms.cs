@@ -265,11 +265,12 @@ namespace DVDVideoSoft.DialogForms
 				dialog.StartPosition = FormStartPosition.CenterParent;
 				TextBox formatBox = new TextBox { Name = "formatBox", Text = button.NamingFormat, Bounds = new Rectangle ( 10, 10, 380, 22 ) };
 				Label preview = new Label { Name = "previewLabel", Bounds = new Rectangle ( 10, 40, 380, 20 ) };
-				formatBox.TextChanged += delegate
+				EventHandler showPreview = delegate
 				{
 					preview.Text = formatBox.Text.Replace ( AppFx.FileNameProvider.NameField, "video" ) + button.Extension;
 				};
-				preview.Text = formatBox.Text.Replace ( AppFx.FileNameProvider.NameField, "video" ) + button.Extension;
+				formatBox.TextChanged += showPreview;
+				showPreview ( formatBox, EventArgs.Empty );
 				Button ok = new Button { Text = "OK", Name = "okButton", DialogResult = DialogResult.OK, Bounds = new Rectangle ( 230, 76, 75, 26 ) };
 				Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Bounds = new Rectangle ( 315, 76, 75, 26 ) };
 				dialog.AcceptButton = ok;

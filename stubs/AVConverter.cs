@@ -287,12 +287,15 @@ namespace DVDVideoSoft.AVConverter
 		private static bool Probe ( string path, out List<Dictionary<string, string>> sections )
 		{
 			sections = new List<Dictionary<string, string>> ();
-			Process probe = StartProcess ( "ffprobe", "-v error -show_format -show_streams " + Quote ( path ) );
-			string output = probe.StandardOutput.ReadToEnd ();
-			probe.WaitForExit ();
-			if ( probe.ExitCode != 0 )
+			string output;
+			using ( Process probe = StartProcess ( "ffprobe", "-v error -show_format -show_streams " + Quote ( path ) ) )
 			{
-				return false;
+				output = probe.StandardOutput.ReadToEnd ();
+				probe.WaitForExit ();
+				if ( probe.ExitCode != 0 )
+				{
+					return false;
+				}
 			}
 			Dictionary<string, string> section = null;
 			foreach ( string raw in output.Split ( '\n' ) )
