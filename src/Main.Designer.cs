@@ -132,6 +132,9 @@ namespace FreeVideoToApp
 			FileListState.TextAlign = ContentAlignment.MiddleCenter;
 			FileListState.BackColor = SystemColors.Window;
 			FileListState.Bounds = new Rectangle ( 20, 160, 600, 22 );
+			FileListState.AllowDrop = true;
+			FileListState.DragEnter += OnFilesDragEnter;
+			FileListState.DragDrop += OnFilesDragDrop;
 
 			menuItem.Name = "menuItem";
 			menuItem.Text = GetPlayMenuText ();

@@ -126,7 +126,10 @@ namespace DVDVideoSoft.PresetEditor
 				Controls.Add ( new Label { Text = captions[i], Bounds = new Rectangle ( 220, 13 + i * 30, 70, 20 ) } );
 				fields[i].SetBounds ( 290, 10 + i * 30, 200, 22 );
 				fields[i].Name = captions[i].ToLowerInvariant () + "Box";
-				fields[i].TextChanged += delegate { StorePreset (); };
+				if ( !( fields[i] is NumericUpDown ) )
+				{
+					fields[i].TextChanged += delegate { StorePreset (); };
+				}
 				Controls.Add ( fields[i] );
 			}
 			widthBox.Maximum = heightBox.Maximum = 7680;

@@ -60,8 +60,13 @@ namespace FreeVideoToApp.Tests
 			File.WriteAllText ( text, "notes" );
 			using ( Main main = TestUtil.NewMain () )
 			{
-				DataObject data = new DataObject ( DataFormats.FileDrop, new[] { clipB, text } );
-				TestUtil.Call ( main, "OnFilesDragDrop", main, new DragEventArgs ( data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy ) );
+				// dropped on the state line, which lies over the empty list
+				Label line = TestUtil.Get<Label> ( main, "FileListState" );
+				DragEventArgs drop = new DragEventArgs ( new DataObject ( DataFormats.FileDrop, new[] { clipB, text } ), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None );
+				Assert.True ( line.AllowDrop );
+				TestUtil.Call ( line, "OnDragEnter", drop );
+				Assert.Equal ( DragDropEffects.Copy, drop.Effect );
+				TestUtil.Call ( line, "OnDragDrop", drop );
 				Assert.Equal ( new[] { clipB }, Names ( TestUtil.Get<ListView> ( main, "fileListView" ) ) );
 			}
 		}

@@ -35,18 +35,32 @@ namespace FreeVideoToApp.Tests
 			}
 		}
 
+		/// <summary>Types into a number box as a user does: select all, then one character message (WM_CHAR) a key.</summary>
+		private static void Type ( NumericUpDown box, string text )
+		{
+			TextBox textBox = box.Controls.OfType<TextBox> ().Single ();
+			textBox.Focus ();
+			textBox.SelectAll ();
+			foreach ( char key in text )
+			{
+				TestUtil.Call ( textBox, "WndProc", Message.Create ( textBox.Handle, 0x0102, (IntPtr)key, IntPtr.Zero ) );
+			}
+		}
+
 		[Fact]
 		public void AnAddedPresetIsSavedAndSelectedOnOk ()
 		{
 			using ( Main main = TestUtil.NewMain () )
 			{
+				TestUtil.Get<ComboBox> ( main, "categoryCombo" ).SelectedIndex = 1;
 				TestUtil.WhenShown ( form => form is PresetEditorForm, editor =>
 				{
 					TestUtil.Find<Button> ( editor, "addButton" ).PerformClick ();
 					TestUtil.Find<TextBox> ( editor, "nameBox" ).Text = "Small";
 					TestUtil.Find<ComboBox> ( editor, "categoryBox" ).Text = "Phone";
-					TestUtil.Find<NumericUpDown> ( editor, "widthBox" ).Value = 320;
-					TestUtil.Find<NumericUpDown> ( editor, "heightBox" ).Value = 240;
+					Type ( TestUtil.Find<NumericUpDown> ( editor, "widthBox" ), "320" );
+					Type ( TestUtil.Find<NumericUpDown> ( editor, "heightBox" ), "240" );
+					TestUtil.Find<Button> ( editor, "okButton" ).Focus ();
 					TestUtil.Find<Button> ( editor, "okButton" ).PerformClick ();
 				} );
 				TestUtil.Call ( main, "EditPresets", main, EventArgs.Empty );
@@ -57,7 +71,7 @@ namespace FreeVideoToApp.Tests
 				Assert.Equal ( "Phone", selected.Category );
 				string userFile = Path.Combine ( TestUtil.ProfileDir, "presets.xml" );
 				Preset saved = PresetCollection.Load ( userFile, null ).Presets.Single ( p => p.Name == "Small" );
-				Assert.Equal ( new object[] { "Phone", ".mp4", "libx264", 320, 240 }, new object[] { saved.Category, saved.Extension, saved.Codec, saved.VideoWidth, saved.VideoHeight } );
+				Assert.Equal ( new object[] { "Phone", ".mp3", "libmp3lame", 320, 240 }, new object[] { saved.Category, saved.Extension, saved.Codec, saved.VideoWidth, saved.VideoHeight } );
 			}
 		}
 
