@@ -112,5 +112,32 @@ namespace FreeVideoToApp.Tests
 				Assert.Empty ( list.Items );
 			}
 		}
+
+		[Fact]
+		public void ALoadedListReplacesTheRowsWithItsReadableFilesInOrder ()
+		{
+			string listFile = Path.Combine ( Path.GetDirectoryName ( clipA ), "list.txt" );
+			string missing = Path.Combine ( Path.GetDirectoryName ( clipA ), "missing.mp4" );
+			File.WriteAllLines ( listFile, new[] { clipC, missing, clipB } );
+			using ( Main main = TestUtil.NewMain () )
+			{
+				ListView list = TestUtil.AddFiles ( main, clipA );
+				string message = null;
+				TestUtil.WhenShown ( form => form.GetType ().Name == "DialogForm", dialog =>
+				{
+					dialog.Controls.OfType<ComboBox> ().Single ( box => box.DropDownStyle != ComboBoxStyle.DropDownList ).Text = listFile;
+					dialog.Controls.OfType<Button> ().Single ( button => button.Text == "Open" ).PerformClick ();
+				} );
+				// Mono's message box keeps its text in msgbox_text
+				TestUtil.WhenShown ( form => form.GetType ().Name == "MessageBoxForm", box =>
+				{
+					message = TestUtil.Get<string> ( box, "msgbox_text" );
+					box.Controls.OfType<Button> ().Single ().PerformClick ();
+				} );
+				TestUtil.Call ( main, "LoadPlaylistFromFile", main, EventArgs.Empty );
+				Assert.Equal ( new[] { clipC, clipB }, Names ( list ) );
+				Assert.Contains ( "missing.mp4", message );
+			}
+		}
 	}
 }
