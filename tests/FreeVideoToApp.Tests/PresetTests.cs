@@ -52,6 +52,7 @@ namespace FreeVideoToApp.Tests
 		{
 			using ( Main main = TestUtil.NewMain () )
 			{
+				// Audio: Add copies "MP3 audio", whose sizes are 0x0
 				TestUtil.Get<ComboBox> ( main, "categoryCombo" ).SelectedIndex = 1;
 				TestUtil.WhenShown ( form => form is PresetEditorForm, editor =>
 				{
@@ -60,6 +61,7 @@ namespace FreeVideoToApp.Tests
 					TestUtil.Find<ComboBox> ( editor, "categoryBox" ).Text = "Phone";
 					Type ( TestUtil.Find<NumericUpDown> ( editor, "widthBox" ), "320" );
 					Type ( TestUtil.Find<NumericUpDown> ( editor, "heightBox" ), "240" );
+					// a click on OK takes the focus first
 					TestUtil.Find<Button> ( editor, "okButton" ).Focus ();
 					TestUtil.Find<Button> ( editor, "okButton" ).PerformClick ();
 				} );
