@@ -67,12 +67,14 @@ namespace FreeVideoToApp
 
             // The batch check runs after the disk check, so a name that was changed because it
             // exists on disk is also tested against the names given out earlier in this batch.
-            if (addedNames.Contains(newFileName))
+            // The check ignores case, as the file system does, and repeats until the name is free.
+            while (addedNames.Exists(name => String.Compare(name, newFileName, true) == 0))
             {
                 // AppendIndexToFileName gets the bare name here, and the directory and extension
                 // are added back around it. This keeps any index it appends ahead of the
                 // extension.
                 item.OutFileName = Path.GetDirectoryName(item.OutFileName) + "\\" + FileUtils.AppendIndexToFileName(newFileName) + Path.GetExtension(item.OutFileName);
+                newFileName = Path.GetFileNameWithoutExtension(item.OutFileName);
             }
             
             // The extension from MakeName may differ from the preset's. The comparison ignores
@@ -203,12 +205,6 @@ namespace FreeVideoToApp
                 d = new TimeSpan((long)(duration * 10000000)).ToString().Substring(0, 8);
             }
 
-            item = fileListView.Items.Add(fileName);
-
-            item.Name = fileName;
-
-            item.SubItems.Add(d);
-
             // The extension is set before GetAudioTracks, and the converter is closed right after,
             // so the tracks are read while the file is still open.
             avConverter.Extension = GetPresetExtension();
@@ -260,6 +256,14 @@ namespace FreeVideoToApp
                     Log.Error("Read tags: " + ex.ToString());
                 }
             }
+
+            // The row is added only once everything it carries has been read, so a failure above
+            // leaves no row without its item.
+            item = fileListView.Items.Add(fileName);
+
+            item.Name = fileName;
+
+            item.SubItems.Add(d);
 
             item.Tag = new ConversionItem(fileName, Path.GetFileName(fileName), additionalInfo, audioTracks);
 
@@ -416,7 +420,7 @@ namespace FreeVideoToApp
 
                 message.Remove(0, message.Length);
 
-                message.AppendFormat("in: {0} out: ", item.OutFileName);
+                message.AppendFormat("in: {0} out: {1}", item.FileName, item.OutFileName);
 
                 trackSet = item.TrackSet as TrackSet;
 

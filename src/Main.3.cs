@@ -8,6 +8,7 @@ using DVDVideoSoft.Utils;
 using DVDVideoSoft.DialogForms;
 using DVDVideoSoft.AppFxApi;
 using DVDVideoSoft.AppFx;
+using DVDVideoSoft.AppFx.LocalizableForm;
 using DVDVideoSoft.AVConverter;
 using DVDVideoSoft.PresetEditor;
 using Localization;
@@ -31,8 +32,20 @@ namespace FreeVideoToApp
 				return;
 			foreach (string file in files)
 			{
-				if (openFileDialog.Filter.Contains(Path.GetExtension(file).ToLower()))
-					AddFileToList(file);
+				// A folder or a file without an extension has an empty extension, which every
+				// filter would contain, so it is passed over.
+				if (Path.GetExtension(file) != "" && openFileDialog.Filter.Contains(Path.GetExtension(file).ToLower()))
+				{
+					// A file that is listed already or can't be read is passed over, and the rest
+					// of the drop is still added.
+					try
+					{
+						AddFileToList(file);
+					}
+					catch (FileAdditionException)
+					{
+					}
+				}
 			}
 
 			if (fileListView.Items.Count > 0)
@@ -69,9 +82,10 @@ namespace FreeVideoToApp
 		{
 			fileListView.BeginUpdate();
 			int selCount = fileListView.SelectedIndices.Count;
-			// If the last selected item is already the final row, nothing moves, so the block
-			// keeps its order; EndUpdate must still balance BeginUpdate before returning.
-			if (selCount != 0 && fileListView.SelectedIndices[selCount - 1] > fileListView.Items.Count - 2)
+			// If nothing is selected, or the last selected item is already the final row, nothing
+			// moves, so the block keeps its order; EndUpdate must still balance BeginUpdate before
+			// returning.
+			if (selCount == 0 || fileListView.SelectedIndices[selCount - 1] > fileListView.Items.Count - 2)
 			{
 				fileListView.EndUpdate();
 				return;

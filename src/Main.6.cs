@@ -16,7 +16,7 @@ namespace FreeVideoToApp
         {
             Main mainForm;
             int anchorX;
-            bool lastThemeEnabled;
+            bool? lastThemeEnabled;
 			public override void Init(Form e)
             {
                 base.Init(e);
@@ -69,9 +69,9 @@ namespace FreeVideoToApp
 			}
 			protected override void AdjustOnThemeChange(bool e)
 			{
-                // The background is redrawn only when the theme state matches the one from the
-                // previous call; on a change, only the stored state is updated.
-                if(e == lastThemeEnabled)
+                // The background is redrawn on the first call and whenever the theme state differs
+                // from the one of the previous call.
+                if(e != lastThemeEnabled)
                 {
 				    if(e)
 				    {

@@ -285,6 +285,15 @@ namespace FreeVideoToApp
                             break;
                     }
                 }
+                catch (Exception ex)
+                {
+                    errorMessage.AppendFormat(ResourceLoader.DecryptString(3828), Path.GetFileName(filename));
+
+                    if (Log.IsErrorEnabled)
+                    {
+                        Log.Error(string.Concat(ResourceLoader.DecryptString(3890), ex.ToString()));
+                    }
+                }
             }
 
             sr.Close();

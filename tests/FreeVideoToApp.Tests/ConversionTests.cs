@@ -108,11 +108,11 @@ namespace FreeVideoToApp.Tests
 			File.Copy ( clipA, sameName, true );
 			using ( Main main = TestUtil.NewMain () )
 			{
-				TestUtil.AddFiles ( main, clipA, sameName );
+				TestUtil.AddFiles ( main, clipA, sameName, TestUtil.MakeVideo ( "a.mp4" ) );
 				string outDir = TestUtil.SetOutputFolder ( main );
 				Directory.CreateDirectory ( outDir );
 				var items = (System.Collections.Generic.IList<ConversionItem>)TestUtil.Call ( main, "CreateConversionItems", false );
-				Assert.Equal ( new[] { "a", "a (1)" }, items.Select ( item => Path.GetFileNameWithoutExtension ( item.OutFileName.Replace ( '\\', '/' ) ) ) );
+				Assert.Equal ( new[] { "a", "a (1)", "a (1) (1)" }, items.Select ( item => Path.GetFileNameWithoutExtension ( item.OutFileName.Replace ( '\\', '/' ) ) ) );
 
 				File.WriteAllText ( Path.Combine ( outDir, "a.mp4" ), "" );
 				items = (System.Collections.Generic.IList<ConversionItem>)TestUtil.Call ( main, "CreateConversionItems", false );

@@ -58,16 +58,23 @@ namespace FreeVideoToApp.Tests
 		{
 			string text = Path.Combine ( Path.GetDirectoryName ( clipB ), "notes.txt" );
 			File.WriteAllText ( text, "notes" );
+			string noExtension = Path.Combine ( Path.GetDirectoryName ( clipB ), "clip" );
+			File.Copy ( clipA, noExtension, true );
 			using ( Main main = TestUtil.NewMain () )
 			{
 				// dropped on the state line, which lies over the empty list
 				Label line = TestUtil.Get<Label> ( main, "FileListState" );
-				DragEventArgs drop = new DragEventArgs ( new DataObject ( DataFormats.FileDrop, new[] { clipB, text } ), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None );
+				DragEventArgs drop = new DragEventArgs ( new DataObject ( DataFormats.FileDrop, new[] { clipB, text, noExtension, Path.GetDirectoryName ( clipB ) } ), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None );
 				Assert.True ( line.AllowDrop );
 				TestUtil.Call ( line, "OnDragEnter", drop );
 				Assert.Equal ( DragDropEffects.Copy, drop.Effect );
 				TestUtil.Call ( line, "OnDragDrop", drop );
-				Assert.Equal ( new[] { clipB }, Names ( TestUtil.Get<ListView> ( main, "fileListView" ) ) );
+				ListView list = TestUtil.Get<ListView> ( main, "fileListView" );
+				Assert.Equal ( new[] { clipB }, Names ( list ) );
+
+				// a listed file in a drop doesn't keep the rest out
+				TestUtil.Call ( list, "OnDragDrop", new DragEventArgs ( new DataObject ( DataFormats.FileDrop, new[] { clipB, clipC } ), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None ) );
+				Assert.Equal ( new[] { clipB, clipC }, Names ( list ) );
 			}
 		}
 
@@ -110,6 +117,11 @@ namespace FreeVideoToApp.Tests
 
 				TestUtil.Call ( main, "ResetListView", main, EventArgs.Empty );
 				Assert.Empty ( list.Items );
+
+				// Move down with nothing selected leaves the list laying out its new rows
+				TestUtil.Call ( main, "MoveSelectedFiles", main, EventArgs.Empty );
+				TestUtil.AddFiles ( main, clipA );
+				Assert.NotEqual ( 0, list.Items[0].Bounds.Height );
 			}
 		}
 

@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using DVDVideoSoft.Controls;
@@ -23,6 +24,11 @@ namespace FreeVideoToApp.Tests
 				Assert.Equal ( 0, presets.SelectedIndex );
 				Assert.StartsWith ( "FreeVideoToApp ", main.Text );
 				Assert.Equal ( TestUtil.ProfileDir, TestUtil.Get<TextBox> ( main, "outputFolderBox" ).Text );
+
+				// a switch of the system theme draws the list's background anew
+				main.BackgroundImage = new Bitmap ( 640, 430 );
+				TestUtil.Call ( TestUtil.Get<object> ( main, "layoutAdjuster" ), "Adjust", TestUtil.Get<bool> ( main, "isThemeInactive" ), true );
+				Assert.NotNull ( TestUtil.Get<ListView> ( main, "fileListView" ).BackgroundImage );
 			}
 		}
 	}
