@@ -27,7 +27,7 @@ namespace FreeVideoToApp
 		private TextBox outputFolderBox;
 		private Button browseButton;
 		private Button openFolderButton;
-		private Label trnsrpxq0Q;
+		private Label categoryLabel;
 		private ComboBox categoryCombo;
 		private PresetComboBox presetCombo;
 		private Button editPresetsButton;
@@ -76,7 +76,7 @@ namespace FreeVideoToApp
 			outputFolderBox = new TextBox ();
 			browseButton = new Button ();
 			openFolderButton = new Button ();
-			trnsrpxq0Q = new Label ();
+			categoryLabel = new Label ();
 			categoryCombo = new ComboBox ();
 			presetCombo = new PresetComboBox ();
 			editPresetsButton = new Button ();
@@ -178,9 +178,9 @@ namespace FreeVideoToApp
 			openFolderButton.Bounds = new Rectangle ( 450, 310, 95, 26 );
 			openFolderButton.Click += OnOpenFolderClick;
 
-			trnsrpxq0Q.Name = "trnsrpxq0Q";
-			trnsrpxq0Q.Text = "Category";
-			trnsrpxq0Q.Bounds = new Rectangle ( 10, 350, 88, 20 );
+			categoryLabel.Name = "categoryLabel";
+			categoryLabel.Text = "Category";
+			categoryLabel.Bounds = new Rectangle ( 10, 350, 88, 20 );
 			categoryCombo.Name = "categoryCombo";
 			categoryCombo.DropDownStyle = ComboBoxStyle.DropDownList;
 			categoryCombo.Bounds = new Rectangle ( 100, 347, 120, 22 );
@@ -219,7 +219,7 @@ namespace FreeVideoToApp
 			MaximizeBox = false;
 			StartPosition = FormStartPosition.CenterScreen;
 			Controls.AddRange ( new Control[] { addFilesButton, tagsButton, FileListState, fileListView, outputFolderLabel, outputFolderBox, browseButton,
-				openFolderButton, trnsrpxq0Q, categoryCombo, presetCombo, editPresetsButton, namingFormatButton, startButton, optionsButton, closeButton } );
+				openFolderButton, categoryLabel, categoryCombo, presetCombo, editPresetsButton, namingFormatButton, startButton, optionsButton, closeButton } );
 			Shown += OnFormShownEmpty;
 			Closing += OnClosingEmpty;
 			ResumeLayout ( false );

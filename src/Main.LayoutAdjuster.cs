@@ -184,7 +184,7 @@ namespace FreeVideoToApp
                 if(!e)
                     return;
 
-                mainForm.trnsrpxq0Q.Visible = false;
+                mainForm.categoryLabel.Visible = false;
                 mainForm.categoryCombo.Visible = false;
 
                 // The order matters here: the new width adds the gap between the preset list and
