@@ -36,7 +36,7 @@ namespace FreeVideoToApp
 		private Button optionsButton;
 		private Button closeButton;
 		private ContextMenuStrip fileListMenu;
-		private ToolStripMenuItem menuItem;
+		private ToolStripMenuItem playMenuItem;
 		private ToolStripMenuItem audioTrackMenuItem;
 		private ToolStripMenuItem removeMenuItem;
 		private ToolStripMenuItem clearMenuItem;
@@ -85,7 +85,7 @@ namespace FreeVideoToApp
 			optionsButton = new Button ();
 			closeButton = new Button ();
 			fileListMenu = new ContextMenuStrip ( components );
-			menuItem = new ToolStripMenuItem ();
+			playMenuItem = new ToolStripMenuItem ();
 			audioTrackMenuItem = new ToolStripMenuItem ();
 			removeMenuItem = new ToolStripMenuItem ();
 			clearMenuItem = new ToolStripMenuItem ();
@@ -136,30 +136,30 @@ namespace FreeVideoToApp
 			FileListState.DragEnter += OnFilesDragEnter;
 			FileListState.DragDrop += OnFilesDragDrop;
 
-			menuItem.Name = "menuItem";
-			menuItem.Text = GetPlayMenuText ();
-			menuItem.Click += OnPlayMenuItemClick;
+			playMenuItem.Name = "playMenuItem";
+			playMenuItem.Text = GetPlayMenuText ();
+			playMenuItem.Click += OnPlayMenuItemClick;
 			audioTrackMenuItem.Name = "audioTrackMenuItem";
 			audioTrackMenuItem.Text = "Audio track";
 			removeMenuItem.Name = "removeMenuItem";
 			removeMenuItem.Text = "Remove";
-			removeMenuItem.Click += UpdatePlaybackState;
+			removeMenuItem.Click += RemoveSelectedFiles;
 			clearMenuItem.Name = "clearMenuItem";
 			clearMenuItem.Text = "Clear";
 			clearMenuItem.Click += ResetListView;
 			moveUpMenuItem.Name = "moveUpMenuItem";
 			moveUpMenuItem.Text = "Move up";
-			moveUpMenuItem.Click += ClearFileList;
+			moveUpMenuItem.Click += MoveSelectedFilesUp;
 			moveDownMenuItem.Name = "moveDownMenuItem";
 			moveDownMenuItem.Text = "Move down";
-			moveDownMenuItem.Click += MoveSelectedFiles;
+			moveDownMenuItem.Click += MoveSelectedFilesDown;
 			saveListMenuItem.Name = "saveListMenuItem";
 			saveListMenuItem.Text = "Save list...";
 			saveListMenuItem.Click += SaveListToFile;
 			loadListMenuItem.Name = "loadListMenuItem";
 			loadListMenuItem.Text = "Load list...";
 			loadListMenuItem.Click += LoadPlaylistFromFile;
-			fileListMenu.Items.AddRange ( new ToolStripItem[] { menuItem, audioTrackMenuItem, new ToolStripSeparator (), removeMenuItem, clearMenuItem,
+			fileListMenu.Items.AddRange ( new ToolStripItem[] { playMenuItem, audioTrackMenuItem, new ToolStripSeparator (), removeMenuItem, clearMenuItem,
 				moveUpMenuItem, moveDownMenuItem, new ToolStripSeparator (), saveListMenuItem, loadListMenuItem } );
 			fileListMenu.Opening += delegate { UpdateSelectionInfo (); };
 
@@ -193,7 +193,7 @@ namespace FreeVideoToApp
 			namingFormatButton.Name = "namingFormatButton";
 			namingFormatButton.Text = "Naming...";
 			namingFormatButton.Bounds = new Rectangle ( 450, 345, 95, 26 );
-			namingFormatButton.Click += SetOutputExtension;
+			namingFormatButton.Click += EditNamingFormat;
 
 			startButton.Name = "startButton";
 			startButton.Text = "Convert";
@@ -202,7 +202,7 @@ namespace FreeVideoToApp
 			optionsButton.Name = "optionsButton";
 			optionsButton.Text = "Options...";
 			optionsButton.Bounds = new Rectangle ( 10, 390, 90, 28 );
-			optionsButton.Click += SaveSettings;
+			optionsButton.Click += EditOptions;
 			closeButton.Name = "closeButton";
 			closeButton.Text = "Close";
 			closeButton.Bounds = new Rectangle ( 555, 390, 75, 28 );
@@ -221,7 +221,7 @@ namespace FreeVideoToApp
 			Controls.AddRange ( new Control[] { addFilesButton, tagsButton, FileListState, fileListView, outputFolderLabel, outputFolderBox, browseButton,
 				openFolderButton, categoryLabel, categoryCombo, presetCombo, editPresetsButton, namingFormatButton, startButton, optionsButton, closeButton } );
 			Shown += OnFormShownEmpty;
-			Closing += OnClosingEmpty;
+			Closing += OnMainClosing;
 			ResumeLayout ( false );
 		}
 

@@ -63,7 +63,7 @@ namespace FreeVideoToApp
 		//----------------------------------------------------------
 		//				Button Event Handlers
 
-		private void ClearFileList(object e, EventArgs o)
+		private void MoveSelectedFilesUp(object e, EventArgs o)
 		{
 			foreach (ListViewItem item in fileListView.SelectedItems)
 			{
@@ -78,7 +78,7 @@ namespace FreeVideoToApp
 			updatePlaylistView();
 		}
 
-		private void MoveSelectedFiles(object e, EventArgs o)
+		private void MoveSelectedFilesDown(object e, EventArgs o)
 		{
 			fileListView.BeginUpdate();
 			int selCount = fileListView.SelectedIndices.Count;
@@ -191,7 +191,7 @@ namespace FreeVideoToApp
 			}
 		}
 
-		private void SaveSettings(object e, EventArgs o)
+		private void EditOptions(object e, EventArgs o)
 		{
 			if (Log.IsDebugEnabled)
 				Log.Debug(ResourceLoader.DecryptString(4152));
@@ -232,7 +232,7 @@ namespace FreeVideoToApp
 				Log.Debug(ResourceLoader.DecryptString(4420));
 		}
 
-		private void SetOutputExtension(object e, EventArgs o)
+		private void EditNamingFormat(object e, EventArgs o)
 		{
 			GetNamingFormatButton().Extension = GetPresetExtension();
 			LabelMaskHelper.ShowLabelMaskDlg(GetNamingFormatButton(), this);
@@ -249,7 +249,7 @@ namespace FreeVideoToApp
 		{
 		}
 
-		private void OnClosingEmpty(object e, CancelEventArgs o)
+		private void OnMainClosing(object e, CancelEventArgs o)
 		{
 			propsProvider.Set(LastPresetIndex_PN, presetCombo.SelectedIndex);
 		}

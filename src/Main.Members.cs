@@ -106,7 +106,7 @@ namespace FreeVideoToApp
 		private void UpdateSelectionInfo ()
 		{
 			ConversionItem item = GetSingleSelectedItem ();
-			menuItem.Enabled = item != null || audioPlayer.IsOpen;
+			playMenuItem.Enabled = item != null || audioPlayer.IsOpen;
 			removeMenuItem.Enabled = moveUpMenuItem.Enabled = moveDownMenuItem.Enabled = fileListView.SelectedItems.Count > 0;
 			audioTrackMenuItem.DropDownItems.Clear ();
 			if ( item != null )
@@ -145,7 +145,7 @@ namespace FreeVideoToApp
 				refreshTimer.Tick += OnRefreshTimerTick;
 				refreshTimer.Start ();
 			}
-			menuItem.Text = GetPlayMenuText ();
+			playMenuItem.Text = GetPlayMenuText ();
 		}
 
 		private string GetPlayMenuText ()

@@ -114,7 +114,7 @@ namespace FreeVideoToApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdatePlaybackState(object sender, EventArgs e)
+        private void RemoveSelectedFiles(object sender, EventArgs e)
         {
             fileListView.BeginUpdate();
 
@@ -137,7 +137,7 @@ namespace FreeVideoToApp
                     // If the entry about to be removed is the one being previewed, the play
                     // handler is invoked first, so playback is not left on a file that is no
                     // longer in the list.
-                    OnPlayMenuItemClick(menuItem, new EventArgs());
+                    OnPlayMenuItemClick(playMenuItem, new EventArgs());
                 }
 
                 fileListView.SelectedItems[0].Remove();
@@ -191,7 +191,7 @@ namespace FreeVideoToApp
             if (audioPlayer.IsOpen)
             {
                 audioPlayer.Close();
-                menuItem.Text = GetPlayMenuText();
+                playMenuItem.Text = GetPlayMenuText();
             }
         }
 

@@ -85,13 +85,13 @@ namespace FreeVideoToApp.Tests
 			{
 				ListView list = TestUtil.AddFiles ( main, clipA, clipB );
 				AudioPlayer player = TestUtil.Get<AudioPlayer> ( main, "audioPlayer" );
-				ToolStripMenuItem play = TestUtil.Get<ToolStripMenuItem> ( main, "menuItem" );
+				ToolStripMenuItem play = TestUtil.Get<ToolStripMenuItem> ( main, "playMenuItem" );
 				TestUtil.Select ( list, 0 );
 				TestUtil.Call ( main, "OnPlayMenuItemClick", play, EventArgs.Empty );
 				Assert.Equal ( clipA, player.FileName );
 				Assert.Equal ( "Stop", play.Text );
 
-				TestUtil.Call ( main, "UpdatePlaybackState", main, EventArgs.Empty );
+				TestUtil.Call ( main, "RemoveSelectedFiles", main, EventArgs.Empty );
 				Assert.Equal ( new[] { clipB }, Names ( list ) );
 				Assert.False ( player.IsOpen );
 				Assert.Equal ( "Play", play.Text );
@@ -105,12 +105,12 @@ namespace FreeVideoToApp.Tests
 			{
 				ListView list = TestUtil.AddFiles ( main, clipA, clipB, clipC );
 				TestUtil.Select ( list, 2 );
-				TestUtil.Call ( main, "ClearFileList", main, EventArgs.Empty );
+				TestUtil.Call ( main, "MoveSelectedFilesUp", main, EventArgs.Empty );
 				Assert.Equal ( new[] { clipA, clipC, clipB }, Names ( list ) );
 				Assert.Equal ( clipC, ( (ConversionItem)list.Items[1].Tag ).FileName );
 
 				TestUtil.Select ( list, 0 );
-				TestUtil.Call ( main, "MoveSelectedFiles", main, EventArgs.Empty );
+				TestUtil.Call ( main, "MoveSelectedFilesDown", main, EventArgs.Empty );
 				Assert.Equal ( new[] { clipC, clipA, clipB }, Names ( list ) );
 				Assert.Equal ( clipA, ( (ConversionItem)list.Items[1].Tag ).FileName );
 				Assert.True ( list.Items[1].Selected );
@@ -119,7 +119,7 @@ namespace FreeVideoToApp.Tests
 				Assert.Empty ( list.Items );
 
 				// Move down with nothing selected leaves the list laying out its new rows
-				TestUtil.Call ( main, "MoveSelectedFiles", main, EventArgs.Empty );
+				TestUtil.Call ( main, "MoveSelectedFilesDown", main, EventArgs.Empty );
 				TestUtil.AddFiles ( main, clipA );
 				Assert.NotEqual ( 0, list.Items[0].Bounds.Height );
 			}

@@ -22,7 +22,7 @@ namespace FreeVideoToApp.Tests
 					TestUtil.Find<CheckBox> ( options, "shutdownBox" ).Checked = true;
 					TestUtil.Find<Button> ( options, "okButton" ).PerformClick ();
 				} );
-				TestUtil.Call ( main, "SaveSettings", main, EventArgs.Empty );
+				TestUtil.Call ( main, "EditOptions", main, EventArgs.Empty );
 			}
 			using ( Main main = TestUtil.StartMain () )
 			{
@@ -48,7 +48,7 @@ namespace FreeVideoToApp.Tests
 					Assert.Equal ( "video-small.mp4", TestUtil.Find<Label> ( dialog, "previewLabel" ).Text );
 					TestUtil.Find<Button> ( dialog, "okButton" ).PerformClick ();
 				} );
-				TestUtil.Call ( main, "SetOutputExtension", main, EventArgs.Empty );
+				TestUtil.Call ( main, "EditNamingFormat", main, EventArgs.Empty );
 				string outDir = TestUtil.SetOutputFolder ( main );
 				TestUtil.Convert ( main );
 				Assert.True ( File.Exists ( Path.Combine ( outDir, "clip-small.mp4" ) ) );
@@ -99,7 +99,7 @@ namespace FreeVideoToApp.Tests
 			using ( Main main = TestUtil.NewMain () )
 			{
 				TestUtil.Select ( TestUtil.AddFiles ( main, clip ), 0 );
-				ToolStripMenuItem play = TestUtil.Get<ToolStripMenuItem> ( main, "menuItem" );
+				ToolStripMenuItem play = TestUtil.Get<ToolStripMenuItem> ( main, "playMenuItem" );
 				play.PerformClick ();
 				Assert.Equal ( "Stop", play.Text );
 				TestUtil.PumpUntil ( () => play.Text == "Play", 10 );
