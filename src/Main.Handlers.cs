@@ -18,16 +18,16 @@ namespace FreeVideoToApp
 {
 	public sealed partial class Main : DvsMain
 	{
-		private void RefreshButtonStates(object e, EventArgs o)
+		private void RefreshButtonStates(object sender, EventArgs e)
 		{
 			if (Log.IsTraceEnabled)
 				Log.Trace("closing (license not valid)");
 			appExtender.DoAction(Defs.ACT.CheckButtonsState.ToString(), null, null, null);
 		}
 
-		private void OnFilesDragDrop(object e, DragEventArgs o)
+		private void OnFilesDragDrop(object sender, DragEventArgs e)
 		{
-			string[] files = (string[])o.Data.GetData(DataFormats.FileDrop);
+			string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
 			if (files == null)
 				return;
 			foreach (string file in files)
@@ -55,15 +55,15 @@ namespace FreeVideoToApp
 			updatePlaylistView();
 		}
 
-		private void OnFilesDragEnter(object e, DragEventArgs o)
+		private void OnFilesDragEnter(object sender, DragEventArgs e)
 		{
-			o.Effect = DragDropEffects.Copy;
+			e.Effect = DragDropEffects.Copy;
 		}
 
 		//----------------------------------------------------------
 		//				Button Event Handlers
 
-		private void MoveSelectedFilesUp(object e, EventArgs o)
+		private void MoveSelectedFilesUp(object sender, EventArgs e)
 		{
 			foreach (ListViewItem item in fileListView.SelectedItems)
 			{
@@ -78,7 +78,7 @@ namespace FreeVideoToApp
 			updatePlaylistView();
 		}
 
-		private void MoveSelectedFilesDown(object e, EventArgs o)
+		private void MoveSelectedFilesDown(object sender, EventArgs e)
 		{
 			fileListView.BeginUpdate();
 			int selCount = fileListView.SelectedIndices.Count;
@@ -93,28 +93,28 @@ namespace FreeVideoToApp
 
 			// Walk from the bottom selection upward so each swap with the row below never lands on
 			// a row that is still to be moved.
-			for (int topSelectedIndex = selCount - 1; topSelectedIndex >= 0; topSelectedIndex--)
+			for (int selectionIndex = selCount - 1; selectionIndex >= 0; selectionIndex--)
 			{
-				int topElListIndex = fileListView.SelectedIndices[topSelectedIndex];
+				int rowIndex = fileListView.SelectedIndices[selectionIndex];
 				// The items are cloned because a ListViewItem owned by the list cannot be assigned
 				// to a second slot of the same collection.
-				ListViewItem item = fileListView.Items[topElListIndex].Clone() as ListViewItem;
-				fileListView.Items[topElListIndex] = fileListView.Items[topElListIndex + 1].Clone() as ListViewItem;
-				fileListView.Items[topElListIndex + 1] = item;
+				ListViewItem item = fileListView.Items[rowIndex].Clone() as ListViewItem;
+				fileListView.Items[rowIndex] = fileListView.Items[rowIndex + 1].Clone() as ListViewItem;
+				fileListView.Items[rowIndex + 1] = item;
 				// This EndUpdate pairs with the single BeginUpdate above; later iterations run
 				// with redrawing already on.
 				fileListView.EndUpdate();
 				// The clones carry no selection of their own, so selection and focus are set again
 				// on the moved item.
-				fileListView.Items[topElListIndex].Selected = false;
-				fileListView.Items[topElListIndex + 1].Focused = true;
-				fileListView.Items[topElListIndex + 1].Selected = true;
-				fileListView.Items[topElListIndex + 1].EnsureVisible();
+				fileListView.Items[rowIndex].Selected = false;
+				fileListView.Items[rowIndex + 1].Focused = true;
+				fileListView.Items[rowIndex + 1].Selected = true;
+				fileListView.Items[rowIndex + 1].EnsureVisible();
 			}
 			fileListView.Focus();
 		}
 
-		private void EditPresets(object e, EventArgs o)
+		private void EditPresets(object sender, EventArgs e)
 		{
 			// 1. Create Application Dependent Dialog Form
 			IPresetEditor presetEditor = CreatePresetEditor();
@@ -122,7 +122,7 @@ namespace FreeVideoToApp
 				return;
 
 			// 2. initialize variables
-			int topElIndex = categoryCombo.SelectedIndex;
+			int categoryIndex = categoryCombo.SelectedIndex;
 			int presetIndex = presetCombo.SelectedIndex;
 
 			// 3. Make required adjustment
@@ -137,10 +137,10 @@ namespace FreeVideoToApp
 			presetEditor.PresetCollection = presetCollection;
 
 			// With no preset selected, the editor starts from a new default preset.
-			Preset testPreset = presetCombo.SelectedItem == null ? new Preset() : (presetCombo.SelectedItem as CustomListItem<CustomListItemRow>).Object as Preset;
+			Preset selectedPreset = presetCombo.SelectedItem == null ? new Preset() : (presetCombo.SelectedItem as CustomListItem<CustomListItemRow>).Object as Preset;
 
 			Preset editedPreset;
-			if (presetEditor.ShowModal(this, formatProps, testPreset, out editedPreset))
+			if (presetEditor.ShowModal(this, formatProps, selectedPreset, out editedPreset))
 			{
 				presetCollection = presetEditor.PresetCollection;
 				presetCollection.Save();
@@ -155,11 +155,11 @@ namespace FreeVideoToApp
 
 				// The category count may have shrunk in the editor, so an index past the end falls
 				// back to the first category.
-				if (topElIndex >= categoryCombo.Items.Count)
-					topElIndex = 0;
+				if (categoryIndex >= categoryCombo.Items.Count)
+					categoryIndex = 0;
 
 				LoadCategories();
-				categoryCombo.SelectedIndex = topElIndex;
+				categoryCombo.SelectedIndex = categoryIndex;
 
 				// Index 0 is handled by the fallback; e.g. preset 3 with only 2 presets left
 				// selects 0, and an empty list gets -1.
@@ -180,18 +180,18 @@ namespace FreeVideoToApp
 		//-----------------
 		//	Timer Routines
 
-		private void OnProgressTimerTick(Object e, EventArgs o)
+		private void OnProgressTimerTick(Object sender, EventArgs e)
 		{
 			// Elapsed milliseconds add up per tick; e.g. an interval of 500 and a limit of 3000
 			// update the status from the seventh tick on, and on every tick after that.
-			progressCount += ((Timer)e).Interval;
+			progressCount += ((Timer)sender).Interval;
 			if (progressCount > progressLimit)
 			{
 				ModifyStatusText();
 			}
 		}
 
-		private void EditOptions(object e, EventArgs o)
+		private void EditOptions(object sender, EventArgs e)
 		{
 			if (Log.IsDebugEnabled)
 				Log.Debug(ResourceLoader.DecryptString(4152));
@@ -232,24 +232,24 @@ namespace FreeVideoToApp
 				Log.Debug(ResourceLoader.DecryptString(4420));
 		}
 
-		private void EditNamingFormat(object e, EventArgs o)
+		private void EditNamingFormat(object sender, EventArgs e)
 		{
 			GetNamingFormatButton().Extension = GetPresetExtension();
 			LabelMaskHelper.ShowLabelMaskDlg(GetNamingFormatButton(), this);
 		}
 
-		private void ShowConversionDialog(object e, EventArgs o)
+		private void ShowConversionDialog(object sender, EventArgs e)
 		{
 			IList<ConversionItem> items = CreateConversionItems(true);
 			if (GetConversionDialog().ShowModal(this, items))
 				ApplyItemsToSelection(items);
 		}
 
-		private void OnFormShownEmpty(object e, EventArgs o)
+		private void OnFormShownEmpty(object sender, EventArgs e)
 		{
 		}
 
-		private void OnMainClosing(object e, CancelEventArgs o)
+		private void OnMainClosing(object sender, CancelEventArgs e)
 		{
 			propsProvider.Set(LastPresetIndex_PN, presetCombo.SelectedIndex);
 		}

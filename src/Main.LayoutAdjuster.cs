@@ -17,9 +17,9 @@ namespace FreeVideoToApp
             Main mainForm;
             int anchorX;
             bool? lastThemeEnabled;
-			public override void Init(Form e)
+			public override void Init(Form form)
             {
-                base.Init(e);
+                base.Init(form);
 
                 mainForm = form as Main;
 
@@ -34,29 +34,29 @@ namespace FreeVideoToApp
                 initialLocations[mainForm.outputFolderBox.Name]
                     = mainForm.outputFolderBox.Location;
 
-                initialDimensions[(mainForm.presetCombo.Name)] =
+                initialDimensions[mainForm.presetCombo.Name] =
                     mainForm.presetCombo.Width;
             }
-			public void RepositionEditor(bool e)
+			public void RepositionEditor(bool themeActive)
 			{
                 // Both branches start from the recorded location and width, so repeated calls
                 // never add up the shifts.
-                if (!e)
+                if (!themeActive)
                 {
                     mainForm.outputFolderBox.Location =
                         new Point(
                             initialLocations[mainForm.outputFolderBox.Name].X,
                             initialLocations[mainForm.outputFolderBox.Name].Y -
-                            (4));
+                            4);
 
                     mainForm.outputFolderBox.Width =
-                        initialDimensions[mainForm.outputFolderBox.Name] + (4);
+                        initialDimensions[mainForm.outputFolderBox.Name] + 4;
                 }
                 else
 				{
                     mainForm.outputFolderBox.Location =
                         new Point(
-                            initialLocations[mainForm.outputFolderBox.Name].X + (5),
+                            initialLocations[mainForm.outputFolderBox.Name].X + 5,
                             initialLocations[mainForm.outputFolderBox.Name].Y
                             );
 
@@ -67,13 +67,13 @@ namespace FreeVideoToApp
                 // The start button and preset list heights are set again after every move.
                 AdjustOnDpiChange();
 			}
-			protected override void AdjustOnThemeChange(bool e)
+			protected override void AdjustOnThemeChange(bool themeActive)
 			{
                 // The background is redrawn on the first call and whenever the theme state differs
                 // from the one of the previous call.
-                if(e != lastThemeEnabled)
+                if(themeActive != lastThemeEnabled)
                 {
-				    if(e)
+				    if(themeActive)
 				    {
 					    mainForm.fileListView.SetBackground(
 						    GraphicsUtils.GetBitmapClip(
@@ -99,7 +99,7 @@ namespace FreeVideoToApp
                 }
 
                 // This must run on every call so the comparison above sees the latest state.
-                lastThemeEnabled = e;
+                lastThemeEnabled = themeActive;
 			}
 			protected override void AdjustOnDpiChange()
 			{
@@ -115,17 +115,17 @@ namespace FreeVideoToApp
                     mainForm.presetCombo.PreciseHeight = 34;
                 }
             }
-			public override void Adjust(bool e, bool o)
+			public override void Adjust(bool themeActive, bool systemChanged)
 			{
-                if (o)
+                if (systemChanged)
                 {
                     mainForm.presetCombo.OnSystemThemeChanged(
                         mainForm.visualStylesEnabled);
 
-				    AdjustOnThemeChange(e);
+				    AdjustOnThemeChange(themeActive);
                 }
 
-                RepositionEditor(e);
+                RepositionEditor(themeActive);
 			}
             public void UpdateBackgroundImage()
             {
@@ -158,7 +158,7 @@ namespace FreeVideoToApp
                     initialDimensions[
                     mainForm.fileListView.Columns[0].ToString()];
             }
-			public void ArrangeControls(bool e)
+			public void ArrangeControls(bool hideCategory)
 			{
                 // The first call records the preset list's X as the anchor; later calls pull the
                 // list back to it, and the width loss below keeps its right edge where it was. If
@@ -178,10 +178,10 @@ namespace FreeVideoToApp
 
                 // A width of 0 in the record is taken as unset and filled from the current width.
                 if(initialDimensions[mainForm.presetCombo.Name] == 0)
-                    initialDimensions[(mainForm.presetCombo.Name)] =
+                    initialDimensions[mainForm.presetCombo.Name] =
                         mainForm.presetCombo.Width;
 
-                if(!e)
+                if(!hideCategory)
                     return;
 
                 mainForm.categoryLabel.Visible = false;

@@ -134,19 +134,19 @@ namespace FreeVideoToApp
 
 		/// <summary>
 		/// Marshals onto the UI thread when called from a worker. It restarts the timer-driven
-		/// progress count from 0 toward prPr.
+		/// progress count from 0 toward limit.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void SetProgress ( int prPr )
+		private void SetProgress ( int limit )
 		{
 			if ( InvokeRequired )
 			{
 				VoidIntDelegate del = new VoidIntDelegate ( SetProgress );
-				Invoke ( del, new object[] { prPr } );
+				Invoke ( del, new object[] { limit } );
 				return;
 			}
 			progressCount = 0;
-			progressLimit = prPr;
+			progressLimit = limit;
 			progressTimer.Enabled = true;
 		}
 
@@ -191,23 +191,23 @@ namespace FreeVideoToApp
 			{
 				return;
 			}
-			int n = presetCombo.SelectedIndex;
+			int presetIndex = presetCombo.SelectedIndex;
 			IList<Preset> presets = presetCollection.Presets;
-			List<Preset> _presetsFromLib = new List<Preset> ();
-			string prCategory = presetCollection.Categories [categoryIndex];
+			List<Preset> categoryPresets = new List<Preset> ();
+			string category = presetCollection.Categories [categoryIndex];
 			foreach ( Preset preset in presets )
 			{
-				if ( preset.Category == prCategory )
+				if ( preset.Category == category )
 				{
-					_presetsFromLib.Add ( preset );
+					categoryPresets.Add ( preset );
 				}
 			}
-			presetCombo.SetItems ( GuiLib.CreateCustomItemsList ( _presetsFromLib ) );
+			presetCombo.SetItems ( GuiLib.CreateCustomItemsList ( categoryPresets ) );
 			// The previous preset position is reused by index, not by identity. After a category
 			// change it may point to a different preset.
-			if ( n < presetCombo.Items.Count && n != -1 )
+			if ( presetIndex < presetCombo.Items.Count && presetIndex != -1 )
 			{
-				presetCombo.SelectedIndex = n;
+				presetCombo.SelectedIndex = presetIndex;
 			}
 			else if ( presetCombo.Items.Count > 0 )
 			{
@@ -231,14 +231,14 @@ namespace FreeVideoToApp
 		/// does before the lookup.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private int FindCategoryIndex ( string prLine )
+		private int FindCategoryIndex ( string category )
 		{
-			string value = (string)resourceManager.GetObject ( prLine );
+			string value = (string)resourceManager.GetObject ( category );
 			if ( !String.IsNullOrEmpty ( value ) )
 			{
-				prLine = value;
+				category = value;
 			}
-			return categoryCombo.Items.IndexOf ( prLine );
+			return categoryCombo.Items.IndexOf ( category );
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
