@@ -278,25 +278,25 @@ namespace FreeVideoToApp
         }
 
         /// <summary>
-        /// The result of CheckPresetPack is cached after the first call. If it throws, the cached
-        /// value is false and it is not tried again.
+        /// The result of CheckITunesInstalled is cached after the first call. If it throws, the
+        /// cached value is false and it is not tried again.
         /// </summary>
-        private bool ReadCachedFlag()
+        private bool ReadITunesInstalled()
         {
-            if (cachedValue == null)
+            if (iTunesInstalled == null)
             {
-                cachedValue = false;
+                iTunesInstalled = false;
 
                 try
                 {
-                    cachedValue = CheckPresetPack();
+                    iTunesInstalled = CheckITunesInstalled();
                 }
                 catch
                 {
                 }
             }
 
-            return (bool)cachedValue;
+            return (bool)iTunesInstalled;
         }
 
         private string GetPresetExtension()

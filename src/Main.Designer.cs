@@ -56,7 +56,7 @@ namespace FreeVideoToApp
 		private Converter avConverter;
 		private readonly AudioPlayer audioPlayer = new AudioPlayer ();
 		private IList<ConversionItem> conversionItems;
-		private bool? cachedValue;
+		private bool? iTunesInstalled;
 		private int itemIndex = -1;
 		private int progressCount;
 		private int progressLimit;

@@ -202,7 +202,7 @@ namespace FreeVideoToApp
 			if (!String.IsNullOrEmpty(iTunesPlaylistEnabled)
 				&& iTunesPlaylistEnabled != ResourceLoader.DecryptString(4200)
 				&& iTunesPlaylistEnabled != ResourceLoader.DecryptString(4214))
-				optionProps.Set(OptionsForm.ITunesInstalled_PN, ReadCachedFlag());
+				optionProps.Set(OptionsForm.ITunesInstalled_PN, ReadITunesInstalled());
 			else
 				optionProps.Set(OptionsForm.ITunesInstalled_PN, false);
 

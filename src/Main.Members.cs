@@ -66,7 +66,7 @@ namespace FreeVideoToApp
 			return "Video and audio files|" + extensions + "|All files|*.*";
 		}
 
-		private bool CheckPresetPack ()
+		private bool CheckITunesInstalled ()
 		{
 			return IsITunesInstalled ();
 		}
