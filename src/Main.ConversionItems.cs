@@ -157,9 +157,9 @@ namespace FreeVideoToApp
 
             ConversionInfo additionalInfo;
             
-            BasicInfo trackInfo;
+            BasicInfo tags;
 
-            string d;
+            string durationText;
 
             ListViewItem item;
 
@@ -195,21 +195,21 @@ namespace FreeVideoToApp
 
             if (duration == -1)
             {
-                d = "--:--:--";
+                durationText = "--:--:--";
             }
             else
             {
                 // Seconds are converted to 100 ns ticks. For example, 75.5 s gives 755000000
                 // ticks, whose TimeSpan text "00:01:15.5000000" is cut to "00:01:15". At 24 hours
                 // or more, the text starts with "1." and the cut no longer shows hh:mm:ss.
-                d = new TimeSpan((long)(duration * 10000000)).ToString().Substring(0, 8);
+                durationText = new TimeSpan((long)(duration * TimeSpan.TicksPerSecond)).ToString().Substring(0, 8);
             }
 
             // The extension is set before GetAudioTracks, and the converter is closed right after,
             // so the tracks are read while the file is still open.
             avConverter.Extension = GetPresetExtension();
 
-            TrackSet audioTracks = avConverter.GetAudioTracks() as TrackSet;
+            TrackSet audioTracks = avConverter.GetAudioTracks();
 
             avConverter.Close();
 
@@ -224,7 +224,7 @@ namespace FreeVideoToApp
                 additionalInfo.SelectedAudioTrackIds[0] = 0;
             }
 
-            trackInfo = null;
+            tags = null;
 
             try
             {
@@ -232,19 +232,18 @@ namespace FreeVideoToApp
                 {
                     if (VideoDefs.IsTaggableFormat(fileName))
                     {
-                        IMediaTagsReader tagReader = OutFileNameProvider as IMediaTagsReader;
-                        trackInfo = tagReader.Read(fileName);
+                        tags = OutFileNameProvider.Read(fileName);
 
-                        if (trackInfo != null)
+                        if (tags != null)
                         {
-                            additionalInfo.TagAlbum = trackInfo.TagAlbum;
-                            additionalInfo.TagArtist = trackInfo.TagArtist;
-                            additionalInfo.TagArtWork = trackInfo.TagArtWork;
-                            additionalInfo.TagComment = trackInfo.TagComment;
-                            additionalInfo.TagGenreName = trackInfo.TagGenreName;
-                            additionalInfo.TagTitle = trackInfo.TagTitle;
-                            additionalInfo.TagTrack = trackInfo.TagTrack;
-                            additionalInfo.TagYear = trackInfo.TagYear;
+                            additionalInfo.TagAlbum = tags.TagAlbum;
+                            additionalInfo.TagArtist = tags.TagArtist;
+                            additionalInfo.TagArtWork = tags.TagArtWork;
+                            additionalInfo.TagComment = tags.TagComment;
+                            additionalInfo.TagGenreName = tags.TagGenreName;
+                            additionalInfo.TagTitle = tags.TagTitle;
+                            additionalInfo.TagTrack = tags.TagTrack;
+                            additionalInfo.TagYear = tags.TagYear;
                         }
                     }
                 }
@@ -263,7 +262,7 @@ namespace FreeVideoToApp
 
             item.Name = fileName;
 
-            item.SubItems.Add(d);
+            item.SubItems.Add(durationText);
 
             item.Tag = new ConversionItem(fileName, Path.GetFileName(fileName), additionalInfo, audioTracks);
 
@@ -328,8 +327,7 @@ namespace FreeVideoToApp
         /// </summary>
         private void SelectPreset(Preset preset)
         {
-            int index;
-            index = this.presetCombo.IndexOf(preset);
+            int index = this.presetCombo.IndexOf(preset);
 
             if (index == -1)
             {

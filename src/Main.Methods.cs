@@ -381,7 +381,7 @@ namespace FreeVideoToApp
         {
             LoadPresets((sender as ComboBox).SelectedIndex);
             // The category index is remembered so it can be restored on the next run.
-            propsProvider.Set(LastCategoryIndex_PN, (object)(sender as ComboBox).SelectedIndex);
+            propsProvider.Set(LastCategoryIndex_PN, (sender as ComboBox).SelectedIndex);
         }
         #endregion // Events
 
@@ -392,9 +392,7 @@ namespace FreeVideoToApp
             // selected.
             itemIndex = -1;
 
-            int count = fileListView.Items.Count;
-
-            if (count != 0 && fileListView.SelectedItems.Count == 1)
+            if (fileListView.Items.Count != 0 && fileListView.SelectedItems.Count == 1)
             {
                 itemIndex = fileListView.SelectedItems[0].Index;
             }
