@@ -208,13 +208,13 @@ namespace FreeVideoToApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetListItemAt(Object items, Int32 index, Object item) => ((ListView.ListViewItemCollection) items)[index] = (ListViewItem) item;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Object GetFormatList(Object editor) => ((IPresetEditor) editor).FormatsKey;
+        internal static Object GetFormatsKey(Object editor) => ((IPresetEditor) editor).FormatsKey;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Object GetCodecList(Object editor) => ((IPresetEditor) editor).CodecsKey;
+        internal static Object GetCodecsKey(Object editor) => ((IPresetEditor) editor).CodecsKey;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Object GetAppExtender(Object editor) => ((IPresetEditor) editor).ExtenderKey;
+        internal static Object GetExtenderKey(Object editor) => ((IPresetEditor) editor).ExtenderKey;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Object GetVideoExtensionList(Object editor) => ((IPresetEditor) editor).ExtensionsKey;
+        internal static Object GetExtensionsKey(Object editor) => ((IPresetEditor) editor).ExtensionsKey;
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitPresetEditor(Object editor, Object presets) => ((IPresetEditor) editor).PresetCollection = (PresetCollection) presets;
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -270,12 +270,6 @@ namespace FreeVideoToApp
         internal static Int32 AddSelectedIndex(Object indices, Int32 index) => ((ListView.SelectedIndexCollection) indices).Add(index);
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Object GetStopLabel() => CommonData.Stop;
-        /// <summary>
-        /// Pair with ResumeLayout once setup is done; until then the layout of child controls is
-        /// deferred.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SuspendControlLayout2(Object control) => ((Control) control).SuspendLayout();
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Object GetToolStripItems(Object toolStrip) => ((ToolStrip) toolStrip).Items;
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -184,9 +184,9 @@ namespace FreeVideoToApp
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void RefreshConverterView(object view)
+		internal static void UpdateLayoutBackground(object layoutAdjuster)
 		{
-			((LayoutAdjuster)view).UpdateBackgroundImage();
+			((LayoutAdjuster)layoutAdjuster).UpdateBackgroundImage();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -459,7 +459,7 @@ namespace FreeVideoToApp
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void AddSelectedIndexChangedHandler2(object comboBox, object handler)
+		internal static void AddComboBoxSelectedIndexChangedHandler(object comboBox, object handler)
 		{
 			((ComboBox)comboBox).SelectedIndexChanged += (EventHandler)handler;
 		}
@@ -579,9 +579,9 @@ namespace FreeVideoToApp
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetViewLocked(object view, bool value)
+		internal static void ArrangeLayoutControls(object layoutAdjuster, bool hideCategory)
 		{
-			((LayoutAdjuster)view).ArrangeControls(value);
+			((LayoutAdjuster)layoutAdjuster).ArrangeControls(hideCategory);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -597,9 +597,9 @@ namespace FreeVideoToApp
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetViewBusy(object view, bool value)
+		internal static void RepositionLayoutEditor(object layoutAdjuster, bool themeActive)
 		{
-			((LayoutAdjuster)view).RepositionEditor(value);
+			((LayoutAdjuster)layoutAdjuster).RepositionEditor(themeActive);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
