@@ -1,5 +1,3 @@
-#region
-
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -16,8 +14,6 @@ using DVDVideoSoft.PresetEditor;
 using DVDVideoSoft.Resources;
 using DVDVideoSoft.Utils;
 using Timer = System.Windows.Forms.Timer;
-
-#endregion
 
 namespace FreeVideoToApp
 {

@@ -116,16 +116,13 @@ namespace FreeVideoToApp
 
 		private void EditPresets(object sender, EventArgs e)
 		{
-			// 1. Create Application Dependent Dialog Form
 			IPresetEditor presetEditor = CreatePresetEditor();
 			if (presetEditor == null)
 				return;
 
-			// 2. initialize variables
 			int categoryIndex = categoryCombo.SelectedIndex;
 			int presetIndex = presetCombo.SelectedIndex;
 
-			// 3. Make required adjustment
 			formatProps.Set(presetEditor.FormatsKey, GetConverterConfig().SupportedVideoFormats);
 			formatProps.Set(presetEditor.CodecsKey, GetConverterConfig().SupportedVideoCodecs);
 
@@ -146,7 +143,6 @@ namespace FreeVideoToApp
 				presetCollection.Save();
 				LoadPresets(categoryCombo.SelectedIndex);
 
-				// 4. Initialize Combo Box with values
 				categoryCombo.Items.Clear();
 				foreach (string key in presetCollection.Categories)
 				{
